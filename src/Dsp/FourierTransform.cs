@@ -405,7 +405,7 @@ namespace Agilent.SA.Dsp
                     input.Data = ptr;
                     // The data pointer is only valid inside this fixed block, so the result must
                     // be copied out before the block ends.
-                    int dspErr = Agilent.SA.AppsDsp.Api.dspi_window2(ref input, winType, GetWindowingFlag(swap, fixedScale), length);
+                    int dspErr = Agilent.SA.AppsDsp.Api.dspi_window2(ref input, winType, GetWindowingFlag(swap, fixedScale), input.Points);
                     if (dspErr < 0)
                     {
                         throw new Exception("Dsp.Windowing: Backus Dsp failed...");

@@ -166,7 +166,7 @@ namespace Agilent.SA.Dsp
         /// </summary>
         public static void CopyArrayToArray(Array src, Array dst, Type dstType, int startIndex)
         {
-            if (src.Length > dst.Length + startIndex)
+            if (src.Length + startIndex > dst.Length)
             {
                 throw new ArgumentException("dst length is too short", "dst");
             }
@@ -911,7 +911,7 @@ namespace Agilent.SA.Dsp
         /// <summary>
         /// Removes 2*pi jumps in place. Each sample is compared with the previous sample after that
         /// sample was corrected. A step larger than pi in either direction is reduced modulo 2*pi
-        /// and moved by 2*pi, so the corrected phase can run past +/-pi.
+        /// and, if still beyond +/-pi, moved by 2*pi, so the corrected phase can run past +/-pi.
         /// </summary>
         public static void unwrapVec(ref double[] phaseVec)
         {
@@ -928,7 +928,7 @@ namespace Agilent.SA.Dsp
                     phDelta = phDelta % (2 * Math.PI);
                     if (phDelta > Math.PI)
                         phDelta = phDelta - (2 * Math.PI);
-                    else
+                    else if (phDelta < -Math.PI)
                         phDelta = phDelta + (2 * Math.PI);
                     phN = phNon + phDelta;
                     phaseVec[n] = phN;
@@ -1460,7 +1460,7 @@ namespace Agilent.SA.Dsp
                         double prevSq = dst[idxAvg] * dst[idxAvg];
                         double curSq = srcAverg[i] * srcAverg[i];
                         double result = Math.Sqrt(((averageCount - 1) * prevSq + curSq) / averageCount);
-                        dst[idxAvg] = (float)result;
+                        dst[idxAvg] = result;
                     }
                     break;
                 case VectorAverageType.Maximum:
@@ -1762,9 +1762,9 @@ namespace Agilent.SA.Dsp
             decimationFactor = 0;
 
             if (input == null) return 0;
+            if (output == null) return 0;
             if (input.IsDisposed || input.AsPointer() == null) return 0;
             if (output.IsDisposed || output.AsPointer() == null) return 0;
-            if (output == null) return 0;
             if (inputLength == 0 || input.Length == 0) return 0;
             if (0 > inputOffset || inputOffset >= input.Length) return 0;
             if (0 > outputOffset || outputOffset >= output.Length) return 0;

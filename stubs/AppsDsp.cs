@@ -44,13 +44,14 @@ namespace Agilent.SA.AppsDsp
                 return Refused;
             }
 
-            double mean = Sum(window, false) / length;
+            // Without fixed scale the window is divided by its mean.
+            double scale = ((flags & 0x02) != 0) ? 1.0 : length / Sum(window, false);
             int width = Width(input);
             for (int i = 0; i < length; i++)
             {
                 for (int j = 0; j < width; j++)
                 {
-                    input.Data[i * width + j] *= ((flags & 0x02) != 0) ? window[i] : window[i] / mean;
+                    input.Data[i * width + j] *= window[i] * scale;
                 }
             }
             return ((flags & 0x10) != 0) ? dspi_swap_halves(ref input) : Done;

@@ -1,5 +1,6 @@
 // Stand-in for the outside UI library Keysight.Ccl.Api.UI, which cannot be had here: the three
-// attributes that name FourierTransform.WindowShape's values for SCPI commands and the GUI.
+// attributes that name FourierTransform.WindowShape's values for SCPI commands and the GUI. Nothing
+// here reads the names, so the stand-ins take them and keep nothing.
 using System;
 
 namespace Keysight.Ccl.Api.UI
@@ -12,10 +13,7 @@ namespace Keysight.Ccl.Api.UI
     {
         public ScpiNameAttribute(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 
     /// <summary>
@@ -26,10 +24,7 @@ namespace Keysight.Ccl.Api.UI
     {
         public ScpiNameAliasAttribute(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 
     /// <summary>
@@ -40,9 +35,6 @@ namespace Keysight.Ccl.Api.UI
     {
         public GuiNameAttribute(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 }

@@ -2,6 +2,8 @@
 // replacement of the routines that FourierTransform calls, computing each result for real as
 // ../shared/DSP-STAND-IN.md describes. Its FFTs hand on to MathNet.Numerics.
 using System;
+using System.Linq;
+using System.Numerics;
 using System.Runtime.InteropServices;
 using Agilent.SA.AppsDsp.Types;
 using MathNet.Numerics;
@@ -45,7 +47,7 @@ namespace Agilent.SA.AppsDsp
             }
 
             // Without fixed scale the window is divided by its mean.
-            double scale = ((flags & 0x02) != 0) ? 1.0 : length / Sum(window, false);
+            double scale = ((flags & 0x02) != 0) ? 1.0 : length / window.Sum();
             int width = Width(input);
             for (int i = 0; i < length; i++)
             {
@@ -65,14 +67,14 @@ namespace Agilent.SA.AppsDsp
                 return Refused;
             }
 
-            double sum = Sum(window, false);
-            enbw = length * Sum(window, true) / (sum * sum);
+            double sum = window.Sum();
+            enbw = length * window.Sum(w => w * w) / (sum * sum);
             return Done;
         }
 
         public static int dspi_fft(ref DspInput input, int dir)
         {
-            return IsPowerOfTwo(input.Points) ? dspi_dft(ref input, dir) : Refused;
+            return BitOperations.IsPow2(input.Points) ? dspi_dft(ref input, dir) : Refused;
         }
 
         public static int dspi_dft(ref DspInput input, int dir)
@@ -105,7 +107,7 @@ namespace Agilent.SA.AppsDsp
 
         public static int dspi_rfft(ref DspInput input)
         {
-            return IsPowerOfTwo(input.Points) ? dspi_rdft(ref input) : Refused;
+            return BitOperations.IsPow2(input.Points) ? dspi_rdft(ref input) : Refused;
         }
 
         /// <summary>
@@ -284,11 +286,6 @@ namespace Agilent.SA.AppsDsp
             return (input.Complex == 1) ? 2 : 1;
         }
 
-        private static bool IsPowerOfTwo(int points)
-        {
-            return points > 0 && (points & (points - 1)) == 0;
-        }
-
         private static double* Allocate(int count)
         {
             return (double*)NativeMemory.AllocZeroed((nuint)count, sizeof(double));
@@ -304,16 +301,6 @@ namespace Agilent.SA.AppsDsp
             {
                 NativeMemory.Free(old);
             }
-        }
-
-        private static double Sum(double[] values, bool squared)
-        {
-            double sum = 0.0;
-            foreach (double value in values)
-            {
-                sum += squared ? value * value : value;
-            }
-            return sum;
         }
 
         /// <summary>

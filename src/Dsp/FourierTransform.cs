@@ -408,6 +408,7 @@ namespace Agilent.SA.Dsp
                     int dspErr = Agilent.SA.AppsDsp.Api.dspi_window2(ref input, winType, GetWindowingFlag(swap, fixedScale), input.Points);
                     if (dspErr < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Windowing: Backus Dsp failed...");
                     }
 
@@ -421,8 +422,7 @@ namespace Agilent.SA.Dsp
             // Release memory required for Dsp.
             unsafe  // for PXI
             {
-                // Frees the native resources held by input. This runs only on success, because an
-                // exception above skips it.
+                // Frees the native resources held by input. A failed call frees them before it throws.
                 Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
             }
             return retArray;
@@ -467,6 +467,7 @@ namespace Agilent.SA.Dsp
                     int dspErr = Agilent.SA.AppsDsp.Api.dspi_window2(ref input, winType, GetWindowingFlag(swap, fixedScale), length);
                     if (dspErr < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Windowing: Backus Dsp failed...");
                     }
 
@@ -634,6 +635,7 @@ namespace Agilent.SA.Dsp
                     }
                     if (err < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.FFT: Backus Dsp failed...");
                     }
 
@@ -741,6 +743,7 @@ namespace Agilent.SA.Dsp
                     }
                     if (err < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.FFT: Backus Dsp failed...");
                     }
 
@@ -821,6 +824,7 @@ namespace Agilent.SA.Dsp
                     {
                         if (Agilent.SA.AppsDsp.Api.dspi_rfft(ref input) < 0)
                         {
+                            Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                             throw new Exception("Dsp.RFFT: Backus Dsp failed...");
                         }
                     }
@@ -828,6 +832,7 @@ namespace Agilent.SA.Dsp
                     {
                         if (Agilent.SA.AppsDsp.Api.dspi_rdft(ref input) < 0)
                         {
+                            Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                             throw new Exception("Dsp.RFFT: Backus Dsp failed...");
                         }
                     }
@@ -835,6 +840,7 @@ namespace Agilent.SA.Dsp
                     // afterwards gives the number of complex values to read.
                     if (Agilent.SA.AppsDsp.Api.dspi_orecon(ref input, false) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.RFFT: Backus Dsp failed...");
                     }
 
@@ -900,6 +906,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_scale(ref input, scale) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Scaling: Backus Dsp failed...");
                     }
 
@@ -959,6 +966,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_scale(ref input, scale) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Scaling: Backus Dsp failed...");
                     }
 
@@ -1012,6 +1020,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_swap_halves(ref input) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.SwapHalves: Backus Dsp failed...");
                     }
 
@@ -1069,6 +1078,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_swap_halves(ref input) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.SwapHalves: Backus Dsp failed...");
                     }
 
@@ -1124,6 +1134,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_zpad2(ref input, newLength, GetZeroPaddingFlas(pos, scale)) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.ZeroPadding: Backus Dsp failed...");
                     }
 
@@ -1183,6 +1194,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_zpad2(ref input, newLength, GetZeroPaddingFlas(pos, scale)) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.ZeroPadding: Backus Dsp failed...");
                     }
 
@@ -1284,6 +1296,7 @@ namespace Agilent.SA.Dsp
                     int dspErr = Agilent.SA.AppsDsp.Api.dspi_phase(ref input);
                     if (dspErr < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Phase: Backus Dsp failed...");
                     }
                     else
@@ -1350,6 +1363,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_unwrap(ref input) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Unwrap: Backus Dsp failed...");
                     }
 
@@ -1401,6 +1415,7 @@ namespace Agilent.SA.Dsp
 
                     if (Agilent.SA.AppsDsp.Api.dspi_unwrap_wnd(ref input, winLen) < 0)
                     {
+                        Agilent.SA.AppsDsp.Api.dsp_destroy(ref input);
                         throw new Exception("Dsp.Unwrap: Backus Dsp failed...");
                     }
 

@@ -38,12 +38,12 @@ namespace Agilent.SA.Dsp
 
         public static double Pow(double x, int y)
         {
-            double ret = x;
-            for (int i = 1; i < y; i++)
+            double ret = 1;
+            for (int i = 0; i < Math.Abs(y); i++)
             {
                 ret *= x;
             }
-            return ret;
+            return (y < 0) ? 1 / ret : ret;
         }
 
         /// <summary>
@@ -1601,13 +1601,18 @@ namespace Agilent.SA.Dsp
         }
 
         /// <summary>
-        /// The t = 0 case is returned directly, because the general formula would be 0/0 there.
+        /// The t = 0 and |2 * alpha * t| = 1 cases are returned directly as their limits, because
+        /// the general formula would be 0/0 there.
         /// </summary>
         public static double sinc(double t, double alpha)
         {
             if (t == 0)
             {
                 return 1;
+            }
+            else if (Math.Abs(2 * alpha * t) == 1)
+            {
+                return Math.PI / 4 * Math.Sin(Math.PI * t) / (Math.PI * t);
             }
             else
             {
@@ -1738,13 +1743,13 @@ namespace Agilent.SA.Dsp
                 // drawn through the output rises or falls the same way the trace did.
                 if (idxMin < idxMax)
                 {
-                    output[2 * i] = min;
-                    output[2 * i + 1] = max;
+                    output[outputOffset + 2 * i] = min;
+                    output[outputOffset + 2 * i + 1] = max;
                 }
                 else
                 {
-                    output[2 * i] = max;
-                    output[2 * i + 1] = min;
+                    output[outputOffset + 2 * i] = max;
+                    output[outputOffset + 2 * i + 1] = min;
                 }
                 // Buckets touch without overlap, so every input sample is examined exactly once.
                 idxStart = idxEnd;
@@ -1839,13 +1844,13 @@ namespace Agilent.SA.Dsp
                 // The pair keeps the input order of min and max, as in the managed overload.
                 if (idxMin < idxMax)
                 {
-                    outputArray[2 * i] = min;
-                    outputArray[2 * i + 1] = max;
+                    outputArray[outputOffset + 2 * i] = min;
+                    outputArray[outputOffset + 2 * i + 1] = max;
                 }
                 else
                 {
-                    outputArray[2 * i] = max;
-                    outputArray[2 * i + 1] = min;
+                    outputArray[outputOffset + 2 * i] = max;
+                    outputArray[outputOffset + 2 * i + 1] = min;
                 }
                 idxStart = idxEnd;
             }

@@ -35,6 +35,7 @@ namespace Agilent.SA.Dsp.Tests
             Assert.True(MathUtilities.Equals(-100f, -100.005f));
             Assert.Equal(1.0, MathUtilities.sinc(0, 0.3));
             Assert.Equal(2 / Math.PI, MathUtilities.sinc(0.5, 0), 12);
+            Assert.Equal(0.5, MathUtilities.sinc(0.5, 1), 12);
             Assert.Equal(0.5 * Math.Log(3), MathUtilities.Atanh(0.5), 12);
             Assert.Equal(3.0, MathUtilities.LinearInterpolation(0.0, 10.0, 2.0, 4.0, 5.0));
             Assert.Equal(6.0f, MathUtilities.LinearInterpolation(0f, 10f, 2f, 4f, 20f));
@@ -228,6 +229,13 @@ namespace Agilent.SA.Dsp.Tests
             using NativeArray<float> input = Native(trace), nativeOutput = new NativeArray<float>(4);
             Assert.Equal(4, MathUtilities.DecimateKeepMaxMin(input, 0, 8, nativeOutput, 0, 4, out factor));
             Assert.Equal(new[] { 5f, 0, 1, 9 }, Managed(nativeOutput));
+
+            float[] offsetOutput = new float[6];
+            Assert.Equal(4, MathUtilities.DecimateKeepMaxMin(trace, 0, 8, offsetOutput, 2, 4, out factor));
+            Assert.Equal(new[] { 0f, 0, 5, 0, 1, 9 }, offsetOutput);
+            using NativeArray<float> nativeOffsetOutput = new NativeArray<float>(6);
+            Assert.Equal(4, MathUtilities.DecimateKeepMaxMin(input, 0, 8, nativeOffsetOutput, 2, 4, out factor));
+            Assert.Equal(new[] { 0f, 0, 5, 0, 1, 9 }, Managed(nativeOffsetOutput));
         }
 
         [Fact]
